@@ -1,0 +1,28 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ShotSpeedSync : MonoBehaviour {
+	ParticleSystem parentParticle ;
+	public int offset = 10 ;
+
+
+	void Start() {
+		parentParticle = transform.parent.GetComponent<ParticleSystem> () ;
+		float bulletSpeed = parentParticle.startSpeed ;
+		float gunSpeed = GetComponent<ParticleSystem>().startSpeed ;
+		// Raises the child speed in steps of 1 until it is at most offset below the parent. For
+		// example, parent 30, child 5 and offset 10 give 20. A child already faster is left
+		// unchanged.
+		if(bulletSpeed>=gunSpeed){
+			float star = bulletSpeed - gunSpeed ;
+			if(star-offset>0){
+				for(;;){
+					if(star-offset<=0) break ;
+					gunSpeed++ ;
+					star = bulletSpeed-gunSpeed ;
+				}
+			}
+			GetComponent<ParticleSystem>().startSpeed = gunSpeed ;
+		}
+	}
+}
