@@ -410,6 +410,6 @@ public class ConChara2 : MonoBehaviour {
 		chageMax[0] -= skillLv * 0.1f;
 		chageMax[1] -= skillLv * 0.1f;
 		if( chageMax[0] < 1 ) chageMax[0] = 1;
-		if( chageMax[1] < 3 ) chageMax[0] = 3;		
+		if( chageMax[1] < 3 ) chageMax[1] = 3;		
 	}
 }
