@@ -1,6 +1,5 @@
-// A stand-in for the Unity engine, not Unity itself: only the members that the scripts, the example and the
-// tests call, each doing its small part for real. Engine.Frame is the host's call that runs one frame, as
-// Unity's player loop would; Engine.Reset empties the world between tests. No editor, rendering or sound.
+// Stand-in for the Unity engine (not Unity): only the members that the scripts, the example and the tests
+// call. Engine.Frame runs one frame for the host; Engine.Reset empties the world. No rendering or sound.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -139,7 +138,7 @@ public static class Physics {
 
 public class Object {
 	public virtual string name { get; set; }
-	public static void Destroy(Object obj, float t = 0) { Engine.destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
+	public static void Destroy(Object obj, float t = 0) { Engine.destroys.Add((obj, Time.time + t)); }
 	public static Object[] FindObjectsOfType(Type type) => Engine.components().Where(type.IsInstanceOfType).ToArray();
 }
 
@@ -202,7 +201,7 @@ public class Transform : Component {
 
 // 平行投影: 1 ユニット = 100 ポイント、カメラの位置から +z を向く
 public class Camera : Behaviour {
-	public static Camera main { get { GameObject g = GameObject.FindGameObjectWithTag("MainCamera"); return g == null ? null : g.GetComponent<Camera>(); } }
+	public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
 	public Ray ScreenPointToRay(Vector3 position) => new Ray(transform.position + position * 0.01f, Vector3.forward);
 }
 
@@ -230,24 +229,23 @@ public class CharacterController : Collider {
 public class AnimationState {
 	public WrapMode wrapMode;
 	public float speed = 1;
-	internal float time, length = 1;
 }
 
 // 一度に一つの状態だけを再生する。Loop 以外は長さ 1 秒で終わる
 public class Animation : Behaviour {
 	Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 	public string playing;	// for the host
+	float time;
 	public AnimationState this[string name] {
 		get { if (!states.ContainsKey(name)) states[name] = new AnimationState(); return states[name]; }
 	}
-	public void Play(string name) { if (playing != name) this[name].time = 0; playing = name; }
+	public void Play(string name) { if (playing != name) time = 0; playing = name; }
 	public void CrossFade(string name, float fadeLength = 0.3f) { Play(name); }
 	public bool IsPlaying(string name) => playing == name;
 	internal void advance() {
 		if (playing == null) return;
-		AnimationState s = this[playing];
-		s.time += Time.deltaTime * s.speed;
-		if (s.wrapMode != WrapMode.Loop && s.time >= s.length) playing = null;
+		time += Time.deltaTime * this[playing].speed;
+		if (this[playing].wrapMode != WrapMode.Loop && time >= 1) playing = null;
 	}
 }
 
@@ -272,7 +270,7 @@ public class ParticleSystem : Component {
 // Unity のプレイヤーループの代わり
 public static class Engine {
 	internal static List<GameObject> objects = new List<GameObject>();
-	internal static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
+	internal static List<(Object obj, float due)> destroys = new List<(Object, float)>();
 	static List<(MonoBehaviour owner, IEnumerator routine, float wake)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
 	static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -319,11 +317,11 @@ public static class Engine {
 			step(r.owner, r.routine);
 		}
 		foreach (Animation a in components().OfType<Animation>()) a.advance();
-		foreach (KeyValuePair<Object, float> d in destroys.ToArray()) {
-			if (d.Value > Time.time) continue;
+		foreach (var d in destroys.ToArray()) {
+			if (d.due > Time.time) continue;
 			destroys.Remove(d);
-			if (d.Key is Component c) c.gameObject.components.Remove(c);
-			else objects.Remove(d.Key as GameObject);
+			if (d.obj is Component c) c.gameObject.components.Remove(c);
+			else objects.Remove(d.obj as GameObject);
 		}
 		HashSet<Component> alive = new HashSet<Component>(components());
 		routines.RemoveAll(r => !alive.Contains(r.owner));
