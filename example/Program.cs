@@ -58,7 +58,7 @@ public static class Stage {
 		return p;
 	}
 
-	internal static Touch touch(string text) {
+	public static Touch touch(string text) {
 		string[] v = text.Split(',');
 		return new Touch { position = new Vector2(float.Parse(v[0]), float.Parse(v[1])), phase = v.Length > 2 ? Enum.Parse<TouchPhase>(v[2]) : TouchPhase.Moved };
 	}
