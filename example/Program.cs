@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-foreach (string arg in args) PlayerPrefs.SetInt(arg.Split('=')[0], int.Parse(arg.Split('=')[1]));
+foreach (string arg in args) Stage.save(arg);
 Application.platform = RuntimePlatform.Android;
 ConChara2 cc2 = Stage.Build();
 AudioSource se = GameObject.FindGameObjectWithTag("Player").audio;
@@ -56,6 +56,12 @@ public static class Stage {
 		ParticleSystem p = add(name, 0, 0, 0).AddComponent<ParticleSystem>();
 		p.startSpeed = speed;
 		return p;
+	}
+
+	// 他のシーンが保存したレベル key=value
+	public static void save(string arg) {
+		string[] kv = arg.Split('=');
+		PlayerPrefs.SetInt(kv[0], int.Parse(kv[1]));
 	}
 
 	public static Touch touch(string text) {

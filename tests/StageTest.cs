@@ -12,7 +12,7 @@ public class StageTest {
 	protected void start(params string[] prefs) {
 		Engine.Reset();
 		Application.platform = RuntimePlatform.Android;
-		foreach (string p in prefs) PlayerPrefs.SetInt(p.Split('=')[0], int.Parse(p.Split('=')[1]));
+		foreach (string p in prefs) Stage.save(p);
 		cc2 = Stage.Build();
 		player = GameObject.FindGameObjectWithTag("Player");
 		run(1);
