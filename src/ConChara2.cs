@@ -108,7 +108,7 @@ public class ConChara2 : MonoBehaviour {
 		// unloaded.
 		while( true ) {
 			cameraPivot.Rotate(0, 50 * Time.deltaTime, 0);
-			yield return new WaitForSeconds(0.03f);
+			yield return null;
 		}
 	}
 	

@@ -121,8 +121,9 @@ public class PlayerTests : StageTest {
 		Assert.Null(Application.loadedLevelName);
 		run(110);
 		Assert.Equal("select", Application.loadedLevelName);
-		run(5);
-		Assert.True(cc2.cameraPivot.forward.x > 0);
+		cc2.cameraPivot.rotation = Quaternion.identity;
+		run(45);	// 毎秒 50 度
+		Assert.Equal(System.Math.Sqrt(0.5), cc2.cameraPivot.forward.x, 3);
 		start();
 		cc2.loopFlg = false;
 		run(130);
