@@ -14,12 +14,12 @@ for (int frame = 1; Console.ReadLine() is string line; frame++) {
 	Input.keys.Clear();
 	if (words.Contains("back")) Input.keys.Add(KeyCode.Escape);
 	Engine.Frame();
-	if (words.Contains("flame")) GameObject.Find("fire").SendMessage("OnParticleCollision", se.gameObject);
+	if (words.Contains("flame")) Stage.flame();
 	if (frame == 1) Console.WriteLine("synced particle speed: " + GameObject.Find("GunParticle").particleSystem.startSpeed);
 	Vector3 f = cc2.cameraPivot.forward;
 	GameObject bullet = GameObject.Find("Bullet");
 	Color c = cc2.particleChage.startColor;
-	Console.WriteLine($"{frame} {((TextMesh)GameObject.Find("GUI_Life").GetComponent("TextMesh")).text} anim:{cc2.chara.animation.playing ?? "-"} atk:{cc2.atkDamage}"
+	Console.WriteLine($"{frame} {Stage.hud} anim:{cc2.chara.animation.playing ?? "-"} atk:{cc2.atkDamage}"
 		+ $" player:{se.transform.position} turn:{Math.Atan2(f.x, f.z) * 180 / Math.PI:F0} pad:{cc2.GUI_CharaCon.transform.position}"
 		+ $" chage:{cc2.particleChage.emissionRate} {(c.Equals(Color.red) ? "red" : c.Equals(Color.green) ? "green" : "yellow")}"
 		+ $" bullet:{(bullet == null ? "gone" : bullet.transform.position.ToString())} se:{string.Join(",", se.played.Select(a => a.name))}"
@@ -63,6 +63,10 @@ public static class Stage {
 		string[] kv = arg.Split('=');
 		PlayerPrefs.SetInt(kv[0], int.Parse(kv[1]));
 	}
+
+	// 火炎が主人公に当たる（パーティクルの衝突はホストが送る）
+	public static void flame() { GameObject.Find("fire").SendMessage("OnParticleCollision", GameObject.FindGameObjectWithTag("Player")); }
+	public static string hud => ((TextMesh)GameObject.Find("GUI_Life").GetComponent("TextMesh")).text;
 
 	public static Touch touch(string text) {
 		string[] v = text.Split(',');

@@ -69,7 +69,7 @@ public class EnemyTests : StageTest {
 	[Fact]	// 15
 	public void FlameHitsThePlayer() {
 		start("selectStage=35");
-		flame();
+		Stage.flame();
 		Assert.Equal(("damage", 47), (anim, cc2.life));
 	}
 

@@ -10,7 +10,7 @@ public class PlayerTests : StageTest {
 		run(2, "200,200,Began", "800,200,Began");
 		run(2, "300,300", "900,250");
 		run(3);
-		Assert.Equal("Life:50 Enemy:3", hud);
+		Assert.Equal("Life:50 Enemy:3", Stage.hud);
 		Assert.Equal(cc2.GUI_CharaConPos, pad);
 		Assert.Equal(cc2.GUI_CameraConPos, cc2.GUI_CameraCon.transform.position);
 	}
@@ -113,7 +113,7 @@ public class PlayerTests : StageTest {
 	[Fact]	// 8
 	public void DefeatLoadsSelectAndPoseWhenLoopStops() {
 		start();
-		for (int i = 0; i < 30; i++) { flame(); run(1); }
+		for (int i = 0; i < 30; i++) { Stage.flame(); run(1); }
 		Assert.Equal(0, cc2.life);
 		Assert.False(player.collider.enabled);
 		run(20);

@@ -31,9 +31,7 @@ public class StageTest {
 		player.audio.played.Clear();
 	}
 
-	protected void flame() { GameObject.Find("fire").SendMessage("OnParticleCollision", player); }
 	protected string anim => cc2.chara.animation.playing;
-	protected string hud => ((TextMesh)GameObject.Find("GUI_Life").GetComponent("TextMesh")).text;
 	protected Vector3 pos => player.transform.position;
 	protected CameraRelativeControl crc => player.GetComponent<CameraRelativeControl>();
 	protected string[] sounds => player.audio.played.Select(c => c.name).ToArray();
