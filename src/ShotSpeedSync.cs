@@ -14,12 +14,12 @@ public class ShotSpeedSync : MonoBehaviour {
 		// example, parent 30, child 5 and offset 10 give 20. A child already faster is left
 		// unchanged.
 		if(bulletSpeed>=gunSpeed){
-			float star = bulletSpeed - gunSpeed ;
-			if(star-offset>0){
+			float speedGap = bulletSpeed - gunSpeed ;
+			if(speedGap-offset>0){
 				for(;;){
-					if(star-offset<=0) break ;
+					if(speedGap-offset<=0) break ;
 					gunSpeed++ ;
-					star = bulletSpeed-gunSpeed ;
+					speedGap = bulletSpeed-gunSpeed ;
 				}
 			}
 			GetComponent<ParticleSystem>().startSpeed = gunSpeed ;
