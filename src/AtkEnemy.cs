@@ -22,9 +22,8 @@ public class AtkEnemy : MonoBehaviour {
 			// would compound the bonus.
 			addStageHosei();
 		}else{
-			Transform parent = transform.root ;
 			ConEnemy ene = 
-				(ConEnemy)parent.GetComponent (typeof(ConEnemy)) ;
+				(ConEnemy)transform.root.GetComponent (typeof(ConEnemy)) ;
 			//射撃タイプの敵について
 			if(ene.isShotEnemy()){
 				ene.gunTrs = transform ;
