@@ -4,7 +4,7 @@ using Xunit;
 public class EnemyTests : StageTest {
 	AtkEnemy atk(string name) => GameObject.Find(name).GetComponent<AtkEnemy>();
 
-	[Fact]	// 11
+	[Fact]
 	public void BulletAimsAboveThePlayerAndFliesOutOfRange() {
 		start();
 		Transform bullet = GameObject.Find("Bullet").transform;
@@ -20,7 +20,7 @@ public class EnemyTests : StageTest {
 		Assert.InRange(bullet.position.z, 8 - 22.6f, 8 - 22.3f);
 	}
 
-	[Fact]	// 12
+	[Fact]
 	public void HitsTakeLifeAndRemoveTheWeapon() {
 		start("selectStage=12");
 		run(80);
@@ -41,7 +41,7 @@ public class EnemyTests : StageTest {
 		Assert.Null(GameObject.Find("Bullet"));
 	}
 
-	[Fact]	// 13
+	[Fact]
 	public void EnemyWeaponsAtStart() {
 		start("selectStage=10");
 		Assert.Same(GameObject.Find("weapon").collider, GameObject.Find("Melee").GetComponent<ConEnemy>().colChash);
@@ -57,7 +57,7 @@ public class EnemyTests : StageTest {
 		}
 	}
 
-	[Fact]	// 14
+	[Fact]
 	public void StageBonusBands() {
 		int[] stages = { 9, 10, 19, 20, 29, 30, 34, 35 }, damage = { 10, 12, 12, 13, 13, 14, 14, 15 };
 		for (int i = 0; i < stages.Length; i++) {
@@ -66,14 +66,14 @@ public class EnemyTests : StageTest {
 		}
 	}
 
-	[Fact]	// 15
+	[Fact]
 	public void FlameHitsThePlayer() {
 		start("selectStage=35");
 		Stage.flame();
 		Assert.Equal(("damage", 47), (anim, cc2.life));
 	}
 
-	[Fact]	// 16
+	[Fact]
 	public void ParticleSpeedSync() {
 		start();
 		Assert.Equal(20, GameObject.Find("GunParticle").particleSystem.startSpeed);

@@ -4,7 +4,7 @@ using Xunit;
 public class PlayerTests : StageTest {
 	Vector3 pad => cc2.GUI_CharaCon.transform.position;
 
-	[Fact]	// 1
+	[Fact]
 	public void HudAndPadsAtRestWithNoFinger() {
 		start();
 		run(2, "200,200,Began", "800,200,Began");
@@ -15,7 +15,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal(cc2.GUI_CameraConPos, cc2.GUI_CameraCon.transform.position);
 	}
 
-	[Fact]	// 2
+	[Fact]
 	public void UpgradesFromSavedLevels() {
 		start("lvECons=5", "lvJump=10", "lvDash=2", "lvEpower=10", "lvRe=5");
 		Assert.Equal(7, crc.rotCorrect);
@@ -27,7 +27,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal(new[] { 1f, 3f }, cc2.chageMax);
 	}
 
-	[Fact]	// 3
+	[Fact]
 	public void MovePadWalksAtUpgradedSpeed() {
 		start("lvECons=5");
 		run(1, "200,200,Began");
@@ -48,7 +48,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal("idol", anim);
 	}
 
-	[Fact]	// 4
+	[Fact]
 	public void CameraPadTurnsThePivot() {
 		start();
 		run(1, "800,200,Began");
@@ -57,7 +57,7 @@ public class PlayerTests : StageTest {
 		Assert.True(cc2.cameraPivot.forward.x > 0.05f);
 	}
 
-	[Fact]	// 5
+	[Fact]
 	public void JumpRisesWhileHeldUpToTheLimit() {
 		start("lvJump=10");
 		run(1, "1200,150,Began");
@@ -68,7 +68,7 @@ public class PlayerTests : StageTest {
 		Assert.False(crc.canJump);
 	}
 
-	[Fact]	// 6
+	[Fact]
 	public void AttackComboRestartsAndJumpAttack() {
 		start();
 		run(1, "1200,350,Began");
@@ -88,7 +88,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal(("jumpAtk", 8), (anim, cc2.atkDamage));
 	}
 
-	[Fact]	// 7
+	[Fact]
 	public void ChargedSkillsAndReleaseInTheInterval() {
 		start("lvRe=40");
 		settle();
@@ -110,7 +110,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal(2, sounds.Length);
 	}
 
-	[Fact]	// 8
+	[Fact]
 	public void DefeatLoadsSelectAndPoseWhenLoopStops() {
 		start();
 		for (int i = 0; i < 30; i++) { Stage.flame(); run(1); }
@@ -130,7 +130,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal("pose", anim);
 	}
 
-	[Fact]	// 9
+	[Fact]
 	public void BackKeyOnlyWithNoFingerDownAndATouchOffThePads() {
 		start();
 		Input.keys.Add(KeyCode.Escape);
@@ -141,7 +141,7 @@ public class PlayerTests : StageTest {
 		Assert.Equal("select", Application.loadedLevelName);
 	}
 
-	[Fact]	// 10
+	[Fact]
 	public void DashResetsThePivotOnlyInTime() {
 		start();
 		cc2.cameraPivot.Rotate(0, 30, 0);
