@@ -66,7 +66,7 @@ public static class Stage {
 
 	// 火炎が主人公に当たる（パーティクルの衝突はホストが送る）
 	public static void flame() { GameObject.Find("fire").SendMessage("OnParticleCollision", GameObject.FindGameObjectWithTag("Player")); }
-	public static string hud => ((TextMesh)GameObject.Find("GUI_Life").GetComponent("TextMesh")).text;
+	public static string hud => GameObject.Find("GUI_Life").GetComponent<TextMesh>().text;
 
 	public static Touch touch(string text) {
 		string[] v = text.Split(',');
